@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using the_lemonade_game_v2;
 using System.IO;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Input;
