@@ -60,7 +60,7 @@ namespace Lemonade_Ltd._360.Tests
                     }
                 }
                 catch (Exception e) { failure = e; }
-            });
+            }) { IsBackground = true };
             thread.Start();
             Play(Until(() => Get<string>("stage") == "START", 2000));
         }
@@ -74,9 +74,10 @@ namespace Lemonade_Ltd._360.Tests
         {
             TaskCompletionSource done = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             queue.Enqueue((steps.GetEnumerator(), done));
-            while (!done.Task.Wait(100))
+            for (int waited = 0; !done.Task.Wait(100); waited++)
             {
                 if (failure != null || !thread.IsAlive) { throw new InvalidOperationException("the game stopped", failure); }
+                if (waited == 3000) { throw failure = new TimeoutException("the steps took over five minutes"); }
             }
             done.Task.GetAwaiter().GetResult();
         }
