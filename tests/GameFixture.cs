@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 
 namespace Lemonade_Ltd._360.Tests
@@ -65,7 +66,15 @@ namespace Lemonade_Ltd._360.Tests
             Play(Until(() => Get<string>("stage") == "START", 2000));
         }
 
-        public string ContainerPath { get { return Path.Combine(Home, "SavedGames", "Lem_Ltd_360"); } }
+        public string HighScoresFile { get { return Path.Combine(Home, "SavedGames", "Lem_Ltd_360", "highscores.1st"); } }
+
+        public HighScoreTable ReadTable()
+        {
+            using (FileStream stream = File.OpenRead(HighScoresFile))
+            {
+                return (HighScoreTable)new XmlSerializer(typeof(HighScoreTable)).Deserialize(stream);
+            }
+        }
 
         /// <summary>
         /// Carries out steps on the game's thread, one frame for each item, and waits for the end.

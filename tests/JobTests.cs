@@ -20,14 +20,13 @@ namespace Lemonade_Ltd._360.Tests
 
         string Stage { get { return game.Field<string>("stage"); } }
 
-        string HighScoresFile { get { return Path.Combine(game.ContainerPath, "highscores.1st"); } }
 
-        internal static HighScoreTable ReadTable(string file)
+        /// <summary>
+        /// From anywhere to day 1's Budget with a few glasses made at a small price.
+        /// </summary>
+        IEnumerable<int> StartWithSomeGlasses()
         {
-            using (FileStream stream = File.OpenRead(file))
-            {
-                return (HighScoreTable)new XmlSerializer(typeof(HighScoreTable)).Deserialize(stream);
-            }
+            return game.StartGame().Concat(Row(1)).Concat(game.Stick(Full, 0, () => false, 30)).Concat(Row(2)).Concat(game.Stick(Full, 0, () => false, 30));
         }
 
         IEnumerable<int> Row(int row)
@@ -58,12 +57,12 @@ namespace Lemonade_Ltd._360.Tests
         {
             game.Play(game.ToMainMenu().Concat(game.Press(B)));
             Assert.Equal("START", Stage);
-            File.Delete(HighScoresFile);
+            File.Delete(game.HighScoresFile);
 
             game.Play(game.Press(Start));
 
             Assert.Equal("Main Menu", Stage);
-            HighScoreTable table = ReadTable(HighScoresFile);
+            HighScoreTable table = game.ReadTable();
             Assert.Equal(new HighScoreTable(10).name, table.name);
             Assert.Equal(new HighScoreTable(10).finalBankBalance, table.finalBankBalance);
         }
@@ -116,7 +115,7 @@ namespace Lemonade_Ltd._360.Tests
             game.Play(game.ToMainMenu());
             HighScoreTable written = new HighScoreTable(10);
             written.name[0] = "Written By Test ";
-            using (FileStream stream = File.Create(HighScoresFile)) { new XmlSerializer(typeof(HighScoreTable)).Serialize(stream, written); }
+            using (FileStream stream = File.Create(game.HighScoresFile)) { new XmlSerializer(typeof(HighScoreTable)).Serialize(stream, written); }
 
             game.Play(game.OpenMenu(2));
 
@@ -210,7 +209,7 @@ namespace Lemonade_Ltd._360.Tests
         [Fact]
         public void DayRunsTheClockWhileTheGlassesRunDown()
         {
-            game.Play(game.StartGame().Concat(Row(1)).Concat(game.Stick(Full, 0, () => false, 30)).Concat(Row(2)).Concat(game.Stick(Full, 0, () => false, 30)));
+            game.Play(StartWithSomeGlasses());
             day today = game.Read(() => game.Today);
             var frames = new List<(int clock, float remaining, int shown)>();
             GameObject[] glasses = game.Field<GameObject[]>("lemonadeGlass");
@@ -233,7 +232,7 @@ namespace Lemonade_Ltd._360.Tests
         [Fact]
         public void EndOfDayReportShowsTheDaysFigures()
         {
-            game.Play(game.StartGame().Concat(Row(1)).Concat(game.Stick(Full, 0, () => false, 30)).Concat(Row(2)).Concat(game.Stick(Full, 0, () => false, 30)));
+            game.Play(StartWithSomeGlasses());
             game.Play(game.Press(A).Concat(game.Until(() => game.Get<string>("stage") == "EndOfDayReport", 300)).Concat(game.Frames(1)));
             day today = game.Read(() => game.Today);
 
@@ -291,7 +290,7 @@ namespace Lemonade_Ltd._360.Tests
                 game.Play(game.Press(A));
 
                 Assert.Equal("Highscores", Stage);
-                HighScoreTable table = ReadTable(HighScoresFile);
+                HighScoreTable table = game.ReadTable();
                 Assert.Equal(game.Field<string>("companyName"), table.name[0]);
                 Assert.Equal(1600000, table.finalBankBalance[0]);
             }

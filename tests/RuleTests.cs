@@ -132,21 +132,20 @@ namespace Lemonade_Ltd._360.Tests
         public void SubmittedScoreGoesAboveTheFirstItStrictlyBeats()
         {
             game.Play(game.ToMainMenu());
-            string file = Path.Combine(game.ContainerPath, "highscores.1st");
-            File.Delete(file);
+            File.Delete(game.HighScoresFile);
             game.Play(game.Once(() =>
             {
                 game.Game.SaveHighScores(new HighScoreTable(10));
                 game.Game.SubmitHighscore("Even Lemons Inc.", 14000);
                 game.Game.SubmitHighscore("Top Lemons Inc. ", 20000);
             }));
-            HighScoreTable table = JobTests.ReadTable(file);
+            HighScoreTable table = game.ReadTable();
             Assert.Equal(new[] { "Top Lemons Inc. ", "  Lemonade Ltd. ", "   Lemon Corp.  ", "Even Lemons Inc." }, table.name.Take(4));
             Assert.Equal(new[] { 20000, 15000, 14000, 14000, 13000, 12000, 11000, 10000, 8000, 6000 }, table.finalBankBalance);
 
             game.Play(game.Once(() => game.Game.SubmitHighscore("Low Lemons Inc. ", 100)));
-            Assert.Equal(table.name, JobTests.ReadTable(file).name);
-            Assert.Equal(table.finalBankBalance, JobTests.ReadTable(file).finalBankBalance);
+            Assert.Equal(table.name, game.ReadTable().name);
+            Assert.Equal(table.finalBankBalance, game.ReadTable().finalBankBalance);
         }
 
         [Fact]
