@@ -1325,8 +1325,8 @@ namespace Lemonade_Ltd._360
                 {
                     string filename = Path.Combine(container.Path, HighScoresFilename);
 
-                    // Open the file, creating it if necessary.
-                    FileStream stream = File.Open(filename, FileMode.OpenOrCreate);
+                    // Create the file, replacing any older one.
+                    FileStream stream = File.Open(filename, FileMode.Create);
 
                     // Convert the object to XML data and put it in the stream.
                     try

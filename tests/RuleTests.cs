@@ -146,6 +146,13 @@ namespace Lemonade_Ltd._360.Tests
             game.Play(game.Once(() => game.Game.SubmitHighscore("Low Lemons Inc. ", 100)));
             Assert.Equal(table.name, game.ReadTable().name);
             Assert.Equal(table.finalBankBalance, game.ReadTable().finalBankBalance);
+
+            game.Play(game.Once(() =>
+            {
+                game.Game.SubmitHighscore("A&LemonadeLtd...", 7000);
+                game.Game.SubmitHighscore("B.LemonadeLtd...", 7500);
+            }));
+            Assert.Equal("B.LemonadeLtd...", game.ReadTable().name[9]);
         }
 
         [Fact]
