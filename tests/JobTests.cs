@@ -20,7 +20,6 @@ namespace Lemonade_Ltd._360.Tests
 
         string Stage { get { return game.Field<string>("stage"); } }
 
-
         /// <summary>
         /// From anywhere to day 1's Budget with a few glasses made at a small price.
         /// </summary>
