@@ -429,10 +429,10 @@ namespace Lemonade_Ltd._360
                 else if (stage == "START")
                 {
                     #region Checking for Storage Container
-                    // Players One to Three are polled, and whoever presses Start becomes
+                    // Players One to Four are polled, and whoever presses Start becomes
                     // controllingPlayer. The edge test uses prevGamePadState, which was read from
                     // the controller in charge before this frame.
-                    for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Three; player++)
+                    for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Four; player++)
                     {
                         // Check for the Start button only
                         if (GamePad.GetState(player).Buttons.Start == ButtonState.Pressed &&
