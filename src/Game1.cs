@@ -81,7 +81,7 @@ namespace Lemonade_Ltd._360
         /// <summary>
         /// White with alpha 200 out of 255 draws sprites slightly see-through.
         /// </summary>
-        Color colorTransparent = new Color((byte)255, (byte)255, (byte)255, (byte)200);
+        Color colorTransparent = new Color(255, 255, 255, 200);
         int screenTimer = 0, exitTimer = 0, topBankBalance = 0, clock = 0;
         /// <summary>
         /// This is a float so the stock can run down smoothly during the day. Glass sprite i is
@@ -237,15 +237,15 @@ namespace Lemonade_Ltd._360
                 // They are laid out as five rows of 20, 48 px apart across and 45 px apart down,
                 // starting at (141, 296). Glass 25 sits at (141 + 48*5, 341).
                 if (i < 20)
-                { lemonadeGlass[i].position = new Vector2((float)(141 + 48 * i), 296); }
+                { lemonadeGlass[i].position = new Vector2(141 + 48 * i, 296); }
                 else if (i < 40)
-                { lemonadeGlass[i].position = new Vector2((float)(141 + 48 * (i - 20)), 341); }
+                { lemonadeGlass[i].position = new Vector2(141 + 48 * (i - 20), 341); }
                 else if (i < 60)
-                { lemonadeGlass[i].position = new Vector2((float)(141 + 48 * (i - 40)), 386); }
+                { lemonadeGlass[i].position = new Vector2(141 + 48 * (i - 40), 386); }
                 else if (i < 80)
-                { lemonadeGlass[i].position = new Vector2((float)(141 + 48 * (i - 60)), 431); }
+                { lemonadeGlass[i].position = new Vector2(141 + 48 * (i - 60), 431); }
                 else if (i < 100)
-                { lemonadeGlass[i].position = new Vector2((float)(141 + 48 * (i - 80)), 476); }
+                { lemonadeGlass[i].position = new Vector2(141 + 48 * (i - 80), 476); }
             }
 
             // This loads one dot per day, 0 to 30, for the balance graph.
@@ -633,7 +633,7 @@ namespace Lemonade_Ltd._360
                             { clickInstanceQuiet.Play(); initialSelection++; initialSelectionTimer = 0; }
                         }
                         // The cursor stops at the first and last letter and does not wrap.
-                        initialSelection = (int)MathHelper.Clamp((float)initialSelection, 0, (float)(numberOfInitials - 1));
+                        initialSelection = MathHelper.Clamp(initialSelection, 0, numberOfInitials - 1);
                         if (gamePadState.ThumbSticks.Left.Y < -0.1)
                         {
                             if (initialSelectionTimer > (int)(20 * (1.25 - Math.Pow(gamePadState.ThumbSticks.Left.Y, 2))))
@@ -677,20 +677,20 @@ namespace Lemonade_Ltd._360
                                     case 0: if ((dayNumber[currentDay].bankBalanceBeforeProfit - dayNumber[currentDay].costPerSign < 0)
                                     || (dayNumber[currentDay].numberOfSigns >= 10))
                                         { } else { clickInstanceQuiet.Play(); dayNumber[currentDay].numberOfSigns++; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].numberOfSigns = (int)MathHelper.Clamp((float)dayNumber[currentDay].numberOfSigns, 0, 10);
+                                        dayNumber[currentDay].numberOfSigns = MathHelper.Clamp(dayNumber[currentDay].numberOfSigns, 0, 10);
                                         break;
                                     // Price has no cash check and is capped at 100, which
                                     // FormatFinance shows as $1.00.
                                     case 1: if ((dayNumber[currentDay].pricePerGlass >= 100))
                                         { } else { clickInstanceQuiet.Play(); dayNumber[currentDay].pricePerGlass++; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].pricePerGlass = (int)MathHelper.Clamp((float)dayNumber[currentDay].pricePerGlass, 0, 100);
+                                        dayNumber[currentDay].pricePerGlass = MathHelper.Clamp(dayNumber[currentDay].pricePerGlass, 0, 100);
                                         break;
                                     // One more glass needs funds for a glass and stays under 100,
                                     // which matches the 100 sprites shown in the Day stage.
                                     case 2: if ((dayNumber[currentDay].bankBalanceBeforeProfit - dayNumber[currentDay].costPerGlass < 0)
                                     || (dayNumber[currentDay].numberOfGlassesMade >= 100))
                                         { } else { clickInstanceQuiet.Play(); dayNumber[currentDay].numberOfGlassesMade++; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].numberOfGlassesMade = (int)MathHelper.Clamp((float)dayNumber[currentDay].numberOfGlassesMade, 0, 100);
+                                        dayNumber[currentDay].numberOfGlassesMade = MathHelper.Clamp(dayNumber[currentDay].numberOfGlassesMade, 0, 100);
                                         break;
                                     default: break;
                                 }
@@ -704,16 +704,16 @@ namespace Lemonade_Ltd._360
                                 {
                                     case 0: if (dayNumber[currentDay].numberOfSigns <= 0) { }
                                         else { clickInstanceQuiet.Play(); dayNumber[currentDay].numberOfSigns--; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].numberOfSigns = (int)MathHelper.Clamp((float)dayNumber[currentDay].numberOfSigns, 0, 10);
+                                        dayNumber[currentDay].numberOfSigns = MathHelper.Clamp(dayNumber[currentDay].numberOfSigns, 0, 10);
                                         break;
                                     case 1: if (dayNumber[currentDay].pricePerGlass <= 0)
                                         { } 
                                         else { clickInstanceQuiet.Play(); dayNumber[currentDay].pricePerGlass--; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].pricePerGlass = (int)MathHelper.Clamp((float)dayNumber[currentDay].pricePerGlass, 0, 100);
+                                        dayNumber[currentDay].pricePerGlass = MathHelper.Clamp(dayNumber[currentDay].pricePerGlass, 0, 100);
                                         break;
                                     case 2: if (dayNumber[currentDay].numberOfGlassesMade <= 0) { }
                                             else { clickInstanceQuiet.Play(); dayNumber[currentDay].numberOfGlassesMade--; planningSelectionTimer = 0; }
-                                        dayNumber[currentDay].numberOfGlassesMade = (int)MathHelper.Clamp((float)dayNumber[currentDay].numberOfGlassesMade, 0, 100);
+                                        dayNumber[currentDay].numberOfGlassesMade = MathHelper.Clamp(dayNumber[currentDay].numberOfGlassesMade, 0, 100);
                                         break;
                                     default: break;
                                 }
@@ -877,7 +877,7 @@ namespace Lemonade_Ltd._360
                         // so a balance equal to the top sits 340 px above the axis. The sprite
                         // size is subtracted to centre each dot on its point.
                         for (int i = 0; i < numberOfDays; i++)
-                        { graphDot[i].position = new Vector2((float)(211 + (i * 27) - graphDot[i].sprite.Width / 2), (float)(586 - dayNumber[i].bankBalance * 340 / topBankBalance - graphDot[i].sprite.Height / 2)); }
+                        { graphDot[i].position = new Vector2(211 + (i * 27) - graphDot[i].sprite.Width / 2, 586 - dayNumber[i].bankBalance * 340 / topBankBalance - graphDot[i].sprite.Height / 2); }
                     }
                     else if (stage=="TrialContinue"){
                         if (Guide.IsTrialMode) { if (gamePadState.IsButtonDown(Buttons.A) && !prevGamePadState.IsButtonDown(Buttons.A))
@@ -1034,7 +1034,7 @@ namespace Lemonade_Ltd._360
             }
             else if (stage == "Exit")
             {
-                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)220));
+                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color(255, 255, 255, 220));
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\PauseMenu"), Vector2.Zero, Color.White);
                 spriteBatch.DrawString(titleFont, " EXIT?", new Vector2(450, 208), Color.Navy);
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\xboxControllerButtonA"), new Vector2(812, 382), Color.White);
@@ -1160,7 +1160,7 @@ namespace Lemonade_Ltd._360
             #region free trial
             else if (stage == "TrialContinue")
             {
-                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)220));
+                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color(255, 255, 255, 220));
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\PauseMenu"), Vector2.Zero, Color.White);
                 spriteBatch.DrawString(smallFont, "Trial Mode is limited to the first \n10 days of play.\n\nTo continue, you must purchase \nthe full version", new Vector2(410, 178), Color.Navy);
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\xboxControllerButtonA"), new Vector2(812, 382), Color.White);
@@ -1170,7 +1170,7 @@ namespace Lemonade_Ltd._360
             }
             else if (stage == "TrialBegin")
             {
-                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)220));
+                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color(255, 255, 255, 220));
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\PauseMenu"), Vector2.Zero, Color.White);
                 spriteBatch.DrawString(smallFont, "Trial Mode is limited to the first \n10 days of play.\n\nTo play for longer, you must \npurchase the full version.", new Vector2(410, 178), Color.Navy);
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\xboxControllerButtonA"), new Vector2(812, 382), Color.White);
@@ -1198,7 +1198,7 @@ namespace Lemonade_Ltd._360
             // Overlays are drawn after the stage screens so they sit on top.
             if (purchaseNotAllowed)
             {
-                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)220));
+                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color(255, 255, 255, 220));
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\PauseMenu"), Vector2.Zero, Color.White);
                 if (purchaseNotAllowedState == 0)
                 {
@@ -1215,7 +1215,7 @@ namespace Lemonade_Ltd._360
             }
             if (gamePaused)
             {
-                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)220));
+                spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\gray"), Vector2.Zero, new Color(255, 255, 255, 220));
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\PauseMenu"), Vector2.Zero, Color.White);
                 spriteBatch.DrawString(titleFont, " GAME\nPAUSED", new Vector2(460, 158), Color.Navy);
                 spriteBatch.Draw(Content.Load<Texture2D>(@"Sprites\xboxControllerButtonA"), new Vector2(812, 382), Color.White);

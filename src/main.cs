@@ -155,9 +155,9 @@ namespace Lemonade_Ltd._360
             if (weatherForecastNumber == 0 || weatherForecastNumber == 1 || weatherForecastNumber == 2)
             {weatherForecastNumber = (int)MathHelper.Clamp ((weather - 3f) + weatherForecastNumber, 1f, 10f);}
             else if (weatherForecastNumber == 3)
-            {weatherForecastNumber = (int)MathHelper.Clamp (weather, 1 , 10);}
+            {weatherForecastNumber = MathHelper.Clamp (weather, 1 , 10);}
             else if (weatherForecastNumber == 4 || weatherForecastNumber == 5 || weatherForecastNumber == 6)
-            {weatherForecastNumber = (int)MathHelper.Clamp ((weather - 3) + weatherForecastNumber, 1, 10);}
+            {weatherForecastNumber = MathHelper.Clamp ((weather - 3) + weatherForecastNumber, 1, 10);}
             
             // Must run after the remap above so that weatherForecastNumber is a level, not the raw
             // offset.
@@ -269,7 +269,7 @@ namespace Lemonade_Ltd._360
             potentialNumberOfGlassesSold = (int)(weatherFactor * signsFactor * priceFactor);
             numberOfGlassesSold = potentialNumberOfGlassesSold;
             // Sales can never exceed the glasses made or fall below zero.
-            numberOfGlassesSold = (int)(MathHelper.Clamp(numberOfGlassesSold, 0, numberOfGlassesMade));
+            numberOfGlassesSold = MathHelper.Clamp(numberOfGlassesSold, 0, numberOfGlassesMade);
 
 
             advertisingExpenses = numberOfSigns * costPerSign;
