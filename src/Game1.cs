@@ -1399,13 +1399,11 @@ namespace Lemonade_Ltd._360
                     return loadedtable;
                 }
                 //If loading failed
-                HighScoreTable loadfailtable = new HighScoreTable(10);
-                return loadfailtable;
+                return new HighScoreTable(10);
             }
 
             // If the device or gamer is null
-            HighScoreTable nullloadtable = new HighScoreTable(10);
-            return nullloadtable;
+            return new HighScoreTable(10);
             
         }
     }

@@ -62,11 +62,10 @@ namespace Lemonade_Ltd._360
         /// </summary>
         public int BreakEvenPoint()
         {
-            int q = 0;
             // Valid only after calculateDay has set totalExpenses; a pricePerGlass of zero gives
             // an infinite or NaN quotient here.
             float r = (float)totalExpenses / pricePerGlass;
-            q = (int)r;
+            int q = (int)r;
             if (r - q > 0) {
                 q = q + 1;
             }
@@ -245,10 +244,9 @@ namespace Lemonade_Ltd._360
         public void calculateDay()
         {
             numberOfSignsFactorial = 1;
-            int z = numberOfSigns;
             // Product 1 × 2 × ... × numberOfSigns; stays 1 for zero or negative counts and
             // overflows int beyond 12 signs.
-            for (int i = z; i > 0; i--)
+            for (int i = numberOfSigns; i > 0; i--)
             {
                 numberOfSignsFactorial = numberOfSignsFactorial * i;
             }
