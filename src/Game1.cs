@@ -1028,9 +1028,9 @@ namespace Lemonade_Ltd._360
                 spriteBatch.DrawString(portfolioFont, "Company Name", new Vector2(360, 180), Color.Black);
                 spriteBatch.DrawString(portfolioFont, "Final Bank Balance", new Vector2(700, 180), Color.Black);
                 for (int i = 0; i < 10; i++)
-                { spriteBatch.DrawString(smallFont, data.name[i], new Vector2(360, dayLength + i * 40), Color.Black); }
+                { spriteBatch.DrawString(smallFont, data.name[i], new Vector2(360, 240 + i * 40), Color.Black); }
                 for (int i = 0; i < 10; i++)
-                { spriteBatch.DrawString(smallFont, FormatFinance(data.finalBankBalance[i], 4, false), new Vector2(800, dayLength + i * 40), Color.Black); }
+                { spriteBatch.DrawString(smallFont, FormatFinance(data.finalBankBalance[i], 4, false), new Vector2(800, 240 + i * 40), Color.Black); }
             }
             else if (stage == "Exit")
             {
